@@ -70,10 +70,10 @@ public class BossFightController : MonoBehaviour
             _bossSmartPhone.SetProgressFillAmount(_currentScore, GameController.Instance.LevelCompleteScore);
 
             // After more than _tapCountToSwitch taps, a new threshold and interval are picked from
-            // the inspector arrays. _tapCount is not reset, so once it passes a threshold, every
-            // tap picks again until a larger threshold is drawn.
+            // the inspector arrays, and the taps are counted again from that switch.
             if (_tapCount > _tapCountToSwitch)
             {
+                _tapCount = 0;
                 _tapCountToSwitch = GetRandomFromArray(_arraySwitchTimer);
                 bossTap_timer = GetRandomFromArray(_timeArray);
                 tapTimer = bossTap_timer;

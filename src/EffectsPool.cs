@@ -44,7 +44,7 @@ public class EffectsPool : MonoBehaviour
             // Deactivating first restarts an instance that is still playing when the ring wraps
             // round to it.
             _prefabs[_currentPool].gameObject.SetActive(false);
-            var position = _spawnPositions[Random.Range(0, _spawnPositions.Length - 1)];
+            var position = _spawnPositions[Random.Range(0, _spawnPositions.Length)];
             _prefabs[_currentPool].position = position.position;
             _prefabs[_currentPool].gameObject.SetActive(true);
 
@@ -56,10 +56,10 @@ public class EffectsPool : MonoBehaviour
             }
             // This scale step acts on the instance used by the next spawn, since the index has
             // already moved on.
-            float scale = _prefabs[_currentPool].gameObject.transform.localScale.x;
+            float scale = Mathf.Abs(_prefabs[_currentPool].gameObject.transform.localScale.x);
             if (_scale)
             {
-                // Negative x mirrors the sprite horizontally, keeping the size from the current x
+                // Negative x mirrors the sprite horizontally, keeping the size from the absolute x
                 // scale.
                 _prefabs[_currentPool].gameObject.transform.localScale = new Vector3(-scale, scale, scale); 
             }

@@ -40,21 +40,20 @@ public class Enemy : MonoBehaviour
     public virtual void SpawnEnemy()
     {
         _enemyObject.SetActive(true);
-        // The enter sound and volume setup run only while _source is unassigned, so in practice
-        // only on the first spawn when it is not set in the inspector.
+        // Without a source set in the inspector, the required AudioSource is used.
         if (!_source)
         {
             _source = GetComponent<AudioSource>();
-            if (_enterSound)
+        }
+        if (_enterSound)
+        {
+            // Volume is optional, and without it the source keeps its own volume.
+            if (Volume.Instance)
             {
-                // Volume is optional, and without it the source keeps its own volume.
-                if (Volume.Instance)
-                {
-                    Volume.Instance.SetVolume(_source);
-                }
-                _source.clip = _enterSound;
-                _source.Play();
+                Volume.Instance.SetVolume(_source);
             }
+            _source.clip = _enterSound;
+            _source.Play();
         }
     }
 

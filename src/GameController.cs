@@ -135,12 +135,12 @@ public class GameController : MonoBehaviour
             }
             else
             {
-                // Tapping while an enemy watches from the door loses, but execution continues, so
-                // this tap still scores.
+                // Tapping while an enemy watches from the door loses, and the tap ends there.
                 if (EnemySystem.Instance.EnemyInDoors())
                 {
                     if (EnemySystem.Instance.Enemy) EnemySystem.Instance.Enemy.PlayerLose();
                     Lose();
+                    return;
                 }
             }
         }

@@ -42,6 +42,7 @@ public class UIController : MonoBehaviour
     {
         // The last UIController to wake becomes Instance; one per scene is expected.
         Instance = this;
+        _pauseTime = _cheatPauseTimer;
     }
 
     private void FixedUpdate()
