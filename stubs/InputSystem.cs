@@ -12,9 +12,7 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputAction> _actions = new List<InputAction>();
 
-        public InputActionMap(string name = null) { this.name = name; }
-
-        public string name { get; }
+        public InputActionMap(string name = null) { }
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
         {
@@ -33,13 +31,9 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
-            this.type = type;
             if (binding != null) _bindings.Add(binding);
         }
 
-        public string name { get; }
-        public InputActionType type { get; }
         public bool enabled { get; private set; }
         public event Action<CallbackContext> performed;
 
@@ -79,13 +73,9 @@ namespace UnityEngine.InputSystem
 
         internal bool Uses(string path) => _bindings.Contains(path) || _composites.Any(c => c.Any(p => p.path == path));
 
-        internal void Perform() { performed?.Invoke(new CallbackContext(this)); }
+        internal void Perform() { performed?.Invoke(default); }
 
-        public struct CallbackContext
-        {
-            public CallbackContext(InputAction action) { this.action = action; }
-            public InputAction action { get; }
-        }
+        public struct CallbackContext { }
 
         public struct CompositeSyntax
         {

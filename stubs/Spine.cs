@@ -16,7 +16,6 @@ namespace Spine
     public class TrackEntry
     {
         public Animation Animation;
-        public bool Loop;
         public float TimeScale = 1;
     }
 
@@ -27,7 +26,7 @@ namespace Spine
         public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
         {
             if (animation == null) throw new ArgumentNullException(nameof(animation));
-            return _tracks[trackIndex] = new TrackEntry { Animation = animation, Loop = loop };
+            return _tracks[trackIndex] = new TrackEntry { Animation = animation };
         }
 
         public TrackEntry GetCurrent(int trackIndex) => _tracks.TryGetValue(trackIndex, out TrackEntry entry) ? entry : null;
