@@ -9,7 +9,6 @@ namespace Steamworks
     public static class SteamClient
     {
         public static uint AppId { get; private set; }
-        public static bool IsValid { get; private set; }
         public static string Name { get; private set; }
 
         public static void Init(uint appid, bool asyncCallbacks = true)
@@ -17,13 +16,11 @@ namespace Steamworks
             if (appid == 0) throw new Exception("Steam: no app id");
             AppId = appid;
             Name = Environment.UserName;
-            IsValid = true;
             Console.WriteLine("steam: started for app " + appid);
         }
 
         public static void Shutdown()
         {
-            IsValid = false;
             Console.WriteLine("steam: shut down");
         }
     }
