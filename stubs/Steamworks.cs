@@ -35,7 +35,6 @@ namespace Steamworks.Data
         public Achievement(string name) { Identifier = name; }
 
         public string Identifier { get; }
-        public bool State => _unlocked.Contains(Identifier);
 
         public bool Trigger(bool apply = true)
         {
