@@ -42,5 +42,6 @@ public class DefaultInputActions
         public InputAction Pause => m_Wrapper.m_Player_Pause;
 
         public void Enable() { m_Wrapper.m_Player.Enable(); }
+        public void Disable() { m_Wrapper.m_Player.Disable(); }
     }
 }

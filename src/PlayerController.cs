@@ -46,6 +46,7 @@ public class PlayerController : PlayerInit
     private void OnDisable()
     {
         inputActions.Player.Pause.performed -= Pause_performed;
+        inputActions.Player.Disable();
     }
 
     private void Pause_performed(InputAction.CallbackContext obj)
@@ -126,12 +127,12 @@ public class PlayerController : PlayerInit
 
     public bool MovePlayer(Vector2 direction, bool run)
     {
-        // The cast distance uses walk speed plus collisionOffset even when running.
+        // The cast distance uses the walk or run speed plus collisionOffset.
         int count = _rig.Cast(
             direction,
             movementFilter,
             castCollisions,
-            _speed * Time.fixedDeltaTime + collisionOffset);
+            (run ? _runSpeed : _speed) * Time.fixedDeltaTime + collisionOffset);
         if (count == 0)
         {
             float speed = _speed;

@@ -22,6 +22,8 @@ namespace UnityEngine.InputSystem
         }
 
         public void Enable() { foreach (InputAction action in _actions) action.Enable(); }
+
+        public void Disable() { foreach (InputAction action in _actions) action.Disable(); }
     }
 
     public class InputAction
@@ -42,6 +44,12 @@ namespace UnityEngine.InputSystem
             if (enabled) return;
             enabled = true;
             InputSystem.enabledActions.Add(this);
+        }
+
+        public void Disable()
+        {
+            enabled = false;
+            InputSystem.enabledActions.Remove(this);
         }
 
         public CompositeSyntax AddCompositeBinding(string composite)
