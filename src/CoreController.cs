@@ -18,7 +18,7 @@ public class CoreController : MonoBehaviour
     public SteamIntegration SteamIntegration;
     public int CurrentLevel { get { return currentLevel; } }
 
-    #region Foo
+    #region Progress
     private void Awake()
     {
         if (Instance != null)
@@ -53,7 +53,7 @@ public class CoreController : MonoBehaviour
     public void LevelComplete()
     {
         // Advances only while currentLevel is below the length of _levels. For example, with 3
-        // entries levels 1 to 3 advance up to 4, and finishing level 4 returns to the menu.
+        // entries levels 1 and 2 advance, and finishing level 3 returns to the menu.
         if (currentLevel <= _levels.Length - 1)
         {
             currentLevel++;
