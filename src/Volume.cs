@@ -46,17 +46,16 @@ public class Volume : MonoBehaviour
 
             for (int i = 0; i < allSources.Length; i++)
             {
-                bool isNotFind = false;
+                bool alreadyListed = false;
                 for (int f = 0; f < _listeners.Count; f++)
                 {
                     if(_listeners[f].Listener == allSources[i])
                     {
-                        // True here means the source is already listed.
-                        isNotFind = true;
+                        alreadyListed = true;
                     }
                 }
 
-                if (!isNotFind)
+                if (!alreadyListed)
                 {
                     SoundVolume sound = new SoundVolume();
                     sound.Listener = allSources[i];
