@@ -16,11 +16,11 @@ public class PlayerInit : MonoBehaviour
     /// </summary>
     public float PlayerScale()
     {
-        float x = _minMaxY.x;
-        float y = _minMaxY.y;
+        float minY = _minMaxY.x;
+        float maxY = _minMaxY.y;
 
-        float z = 1 - (transform.position.y - x) / (y - x);
-        return Mathf.Lerp(_minMaxScale.x, _minMaxScale.y, z);
+        float nearness = 1 - (transform.position.y - minY) / (maxY - minY);
+        return Mathf.Lerp(_minMaxScale.x, _minMaxScale.y, nearness);
     }
 
     /// <summary>
