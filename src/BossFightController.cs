@@ -133,11 +133,11 @@ public class BossFightController : MonoBehaviour
     /// </summary>
     private void TapCalculation()
     {
-        float score = CalculateTapsPerSecond();
+        float amount = CalculateTapsPerSecond();
 
         for (int i = 0; i < GameController.Instance.ScoreData.Length; i++)
         {
-            if (score < GameController.Instance.ScoreData[i].MaxTapPerSecond)
+            if (amount < GameController.Instance.ScoreData[i].MaxTapPerSecond)
             {
                 _currentScoreData = i;
                 break;
