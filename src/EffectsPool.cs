@@ -72,7 +72,8 @@ public class EffectsPool : MonoBehaviour
 
     void Start()
     {
-        // Runs in Start, so SpawnElement called before this object's Start finds no instances.
+        // Runs in Start, so SpawnElement called before this object's Start throws, as no instances
+        // exist yet.
         for (int i = 0; i < Effects.Length; i++)
         {
             Effects[i].Init();
